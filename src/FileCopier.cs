@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+
+using Guodao.IO;
+
+namespace web_starter_updater
+{
+    public class FileCopier
+    {
+
+        /// <summary>
+        /// Copies files first, then recurses into subfolders. It stops at the first failed copy and
+        /// returns false, so files copied before that stay replaced.
+        /// </summary>
+        public static Boolean copyDir(String source, String dest)
+        {
+            var filePaths = System.IO.Directory.GetFiles(source);
+            foreach (var filePath in filePaths)
+            {
+                var fileName = new System.IO.FileInfo(filePath).Name;
+
+                // 略过更新程序自身，这会导致无法更新！略过该 updater.exe 更新程序自身
+                if (fileName.ToLower() == "updater.exe")
+                {
+                    continue;
+                }
+
+                var result = copyFile(filePath, dest + @"\" + fileName);
+                if (result == false)
+                {
+                    return false;
+                }
+            }
+
+            var subDirPaths = System.IO.Directory.GetDirectories(source);
+            foreach (var subDirPath in subDirPaths)
+            {
+                var subDir = subDirPath.Substring(subDirPath.LastIndexOf(@"\") + 1);
+                var result = copyDir(subDirPath, dest + @"\" + subDir);
+                if (result == false)
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
+        private static Boolean copyFile(String source, String dest)
+        {
+            try
+            {
+                // The existing file is deleted first because File.Copy without the overwrite flag
+                // throws when dest exists.
+                if (System.IO.File.Exists(dest))
+                {
+                    System.IO.File.Delete(dest);
+                }
+                Guodao.IO.File.CreateFileDirectory(dest);
+                Console.WriteLine(String.Format("source={0}, dest={1}", source, dest));
+                System.IO.File.Copy(source, dest);
+                Console.WriteLine("sucess");
+                // Waits for a key after every file, so the copy cannot finish unattended.
+                Console.ReadKey();
+                return true;
+            } catch (Exception e)
+            {
+                Console.WriteLine(String.Format("copy file error: {0}", e.Message));
+                // The key wait here also pauses before false is returned to the caller.
+                Console.ReadKey();
+
+                return false;
+            }
+        }
+
+       
+    }
+}
