@@ -35,7 +35,7 @@ namespace web_starter_updater
             var subDirPaths = System.IO.Directory.GetDirectories(source);
             foreach (var subDirPath in subDirPaths)
             {
-                var subDir = subDirPath.Substring(subDirPath.LastIndexOf(@"\") + 1);
+                var subDir = subDirPath.Substring(subDirPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
                 var result = copyDir(subDirPath, dest + @"\" + subDir);
                 if (result == false)
                 {

@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace web_starter_updater
+{
+    public class UpdaterTests
+    {
+        private static String newFolder()
+        {
+            var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        private static void write(String path, String text)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, text);
+        }
+
+        [Fact]
+        public void copyDirReplacesFilesSkipsUpdaterAndCopiesSubfolders()
+        {
+            String source = newFolder(), dest = newFolder();
+            write(Path.Combine(source, "a.txt"), "new");
+            write(Path.Combine(source, "UPDATER.exe"), "self");
+            write(Path.Combine(source, "sub", "b.txt"), "sub");
+            write(Path.Combine(dest, "a.txt"), "old");
+
+            Assert.True(FileCopier.copyDir(source, dest));
+            Assert.Equal("new", File.ReadAllText(Path.Combine(dest, "a.txt")));
+            Assert.Equal("sub", File.ReadAllText(Path.Combine(dest, "sub", "b.txt")));
+            Assert.False(File.Exists(Path.Combine(dest, "UPDATER.exe")));
+        }
+
+        [Fact]
+        public void copyDirStopsAtFirstFailedCopy()
+        {
+            String source = newFolder(), dest = newFolder();
+            write(Path.Combine(source, "x", "f.txt"), "x");
+            write(Path.Combine(source, "y", "f.txt"), "y");
+            var order = Directory.GetDirectories(source).Select(Path.GetFileName).ToArray();
+            // A file where the first subfolder must go makes its copy fail.
+            write(Path.Combine(dest, order[0]), "blocks");
+
+            Assert.False(FileCopier.copyDir(source, dest));
+            Assert.False(Directory.Exists(Path.Combine(dest, order[1])));
+        }
+    }
+}
