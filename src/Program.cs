@@ -61,9 +61,9 @@ namespace web_starter_updater
         /// <returns></returns>
         private static string parentPath()
         {
-            var currentDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(@"\".ToCharArray());
-            currentDirectory = currentDirectory.Substring(0, currentDirectory.LastIndexOf(@"\"));
-            currentDirectory = currentDirectory.Substring(0, currentDirectory.LastIndexOf(@"\"));
+            var currentDirectory = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(System.IO.Path.DirectorySeparatorChar);
+            currentDirectory = currentDirectory.Substring(0, currentDirectory.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
+            currentDirectory = currentDirectory.Substring(0, currentDirectory.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
             return currentDirectory;
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -47,6 +48,33 @@ namespace web_starter_updater
 
             Assert.False(FileCopier.copyDir(source, dest));
             Assert.False(Directory.Exists(Path.Combine(dest, order[1])));
+        }
+
+        [Fact]
+        public void updaterKillsCopiesAndStartsWebStarter()
+        {
+            var root = newFolder();
+            var updater = Path.Combine(root, "web-starter", "updater");
+            var stub = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "web-starter.exe");
+            write(Path.Combine(updater, "sub", "b.txt"), "sub");
+            write(Path.Combine(updater, "a.txt"), "new");
+            File.Copy(typeof(FileCopier).Assembly.Location, Path.Combine(updater, "updater.exe"));
+            File.Copy(stub, Path.Combine(updater, "web-starter.exe"));
+            File.Copy(stub, Path.Combine(root, "web-starter.exe"));
+            var old = Process.Start(Path.Combine(root, "web-starter.exe"));
+
+            var info = new ProcessStartInfo("mono", Path.Combine(updater, "updater.exe")) { UseShellExecute = false, RedirectStandardInput = true };
+            var run = Process.Start(info);
+            run.StandardInput.Close();
+            Assert.True(run.WaitForExit(60000));
+
+            var started = Process.GetProcessesByName("web-starter").Where(p => p.MainModule.FileName == Path.Combine(root, "web-starter.exe")).ToArray();
+            foreach (var p in started) p.Kill();
+            Assert.True(old.WaitForExit(5000));
+            Assert.Equal("new", File.ReadAllText(Path.Combine(root, "a.txt")));
+            Assert.Equal("sub", File.ReadAllText(Path.Combine(root, "sub", "b.txt")));
+            Assert.False(File.Exists(Path.Combine(root, "updater.exe")));
+            Assert.Single(started);
         }
     }
 }
