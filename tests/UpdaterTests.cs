@@ -56,19 +56,20 @@ namespace web_starter_updater
             var root = newFolder();
             var updater = Path.Combine(root, "web-starter", "updater");
             var stub = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "web-starter.exe");
+            var installed = Path.Combine(root, "web-starter.exe");
             write(Path.Combine(updater, "sub", "b.txt"), "sub");
             write(Path.Combine(updater, "a.txt"), "new");
             File.Copy(typeof(FileCopier).Assembly.Location, Path.Combine(updater, "updater.exe"));
             File.Copy(stub, Path.Combine(updater, "web-starter.exe"));
-            File.Copy(stub, Path.Combine(root, "web-starter.exe"));
-            var old = Process.Start(Path.Combine(root, "web-starter.exe"));
+            File.Copy(stub, installed);
+            var old = Process.Start(installed);
 
             var info = new ProcessStartInfo("mono", Path.Combine(updater, "updater.exe")) { UseShellExecute = false, RedirectStandardInput = true };
             var run = Process.Start(info);
             run.StandardInput.Close();
             Assert.True(run.WaitForExit(60000));
 
-            var started = Process.GetProcessesByName("web-starter").Where(p => p.MainModule.FileName == Path.Combine(root, "web-starter.exe")).ToArray();
+            var started = Process.GetProcessesByName("web-starter").Where(p => p.MainModule.FileName == installed).ToArray();
             foreach (var p in started) p.Kill();
             Assert.True(old.WaitForExit(5000));
             Assert.Equal("new", File.ReadAllText(Path.Combine(root, "a.txt")));
