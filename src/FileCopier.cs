@@ -50,24 +50,25 @@ namespace web_starter_updater
         {
             try
             {
-                // The existing file is deleted first because File.Copy without the overwrite flag
-                // throws when dest exists.
-                if (System.IO.File.Exists(dest))
-                {
-                    System.IO.File.Delete(dest);
-                }
                 Guodao.IO.File.CreateFileDirectory(dest);
                 Console.WriteLine(String.Format("source={0}, dest={1}", source, dest));
-                System.IO.File.Copy(source, dest);
+                // Overwrites dest in one step, so a failed copy leaves the existing file in place.
+                System.IO.File.Copy(source, dest, true);
                 Console.WriteLine("sucess");
-                // Waits for a key after every file, so the copy cannot finish unattended.
-                Console.ReadKey();
+                // Waits for a key after every file when input comes from a console; without one it goes on.
+                if (!Console.IsInputRedirected)
+                {
+                    Console.ReadKey();
+                }
                 return true;
             } catch (Exception e)
             {
                 Console.WriteLine(String.Format("copy file error: {0}", e.Message));
                 // The key wait here also pauses before false is returned to the caller.
-                Console.ReadKey();
+                if (!Console.IsInputRedirected)
+                {
+                    Console.ReadKey();
+                }
 
                 return false;
             }

@@ -35,9 +35,16 @@ namespace web_starter_updater
         private static void copyFiles(string from, String dest)
         {
             Console.WriteLine(String.Format("from:{0}, to:{1}", from, dest));
-            // Waits for a key before copying starts.
-            Console.ReadKey();
-            FileCopier.copyDir(from, dest);
+            // Waits for a key before copying starts when input comes from a console.
+            if (!Console.IsInputRedirected)
+            {
+                Console.ReadKey();
+            }
+            // A failed copy leaves the install partly updated, so web-starter is not started on it.
+            if (FileCopier.copyDir(from, dest) == false)
+            {
+                Environment.Exit(1);
+            }
         }
 
         private static void killWebStarter()
@@ -50,6 +57,8 @@ namespace web_starter_updater
                 {
                     var pro = pros[i];
                     pro.Kill();
+                    // Kill returns before the process has ended and let go of its files.
+                    pro.WaitForExit();
                 }
             }
         }

@@ -50,32 +50,57 @@ namespace web_starter_updater
             Assert.False(Directory.Exists(Path.Combine(dest, order[1])));
         }
 
-        [Fact]
-        public void updaterKillsCopiesAndStartsWebStarter()
+        private static readonly String stub = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "web-starter.exe");
+
+        /// <summary>
+        /// Runs updater.exe from root/web-starter/updater, which holds a.txt, sub/b.txt and a new web-starter.exe,
+        /// then kills and returns the web-starters it started in root.
+        /// </summary>
+        private static Process[] runUpdater(String root, out Process run)
         {
-            var root = newFolder();
             var updater = Path.Combine(root, "web-starter", "updater");
-            var stub = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "web-starter.exe");
-            var installed = Path.Combine(root, "web-starter.exe");
             write(Path.Combine(updater, "sub", "b.txt"), "sub");
             write(Path.Combine(updater, "a.txt"), "new");
             File.Copy(typeof(FileCopier).Assembly.Location, Path.Combine(updater, "updater.exe"));
             File.Copy(stub, Path.Combine(updater, "web-starter.exe"));
-            File.Copy(stub, installed);
-            var old = Process.Start(installed);
 
             var info = new ProcessStartInfo("mono", Path.Combine(updater, "updater.exe")) { UseShellExecute = false, RedirectStandardInput = true };
-            var run = Process.Start(info);
+            run = Process.Start(info);
             run.StandardInput.Close();
             Assert.True(run.WaitForExit(60000));
 
-            var started = Process.GetProcessesByName("web-starter").Where(p => p.MainModule.FileName == installed).ToArray();
+            var started = Process.GetProcessesByName("web-starter").Where(p => p.MainModule.FileName == Path.Combine(root, "web-starter.exe")).ToArray();
             foreach (var p in started) p.Kill();
+            return started;
+        }
+
+        [Fact]
+        public void updaterKillsCopiesAndStartsWebStarter()
+        {
+            var root = newFolder();
+            var installed = Path.Combine(root, "web-starter.exe");
+            File.Copy(stub, installed);
+            var old = Process.Start(installed);
+
+            Process run;
+            var started = runUpdater(root, out run);
             Assert.True(old.WaitForExit(5000));
             Assert.Equal("new", File.ReadAllText(Path.Combine(root, "a.txt")));
             Assert.Equal("sub", File.ReadAllText(Path.Combine(root, "sub", "b.txt")));
             Assert.False(File.Exists(Path.Combine(root, "updater.exe")));
             Assert.Single(started);
+        }
+
+        [Fact]
+        public void updaterStartsNoWebStarterAfterAFailedCopy()
+        {
+            var root = newFolder();
+            // A file where the subfolder must go makes its copy fail.
+            write(Path.Combine(root, "sub"), "blocks");
+
+            Process run;
+            Assert.Empty(runUpdater(root, out run));
+            Assert.NotEqual(0, run.ExitCode);
         }
     }
 }
